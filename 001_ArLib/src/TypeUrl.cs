@@ -1,0 +1,10 @@
+namespace ArLib
+{
+  public enum TypeUrl
+  {
+    Gif,
+    Video,
+    Image,
+    Model
+  }
+}

@@ -1,0 +1,312 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Vuforia;
+using UnityEngine.UI;
+using ArLib;
+
+public class valrito_18_3st : MonoBehaviour
+{
+    public GameEvents events;
+
+    public int[] AnimalsStat { get; set; }
+
+    private Animator animator;
+
+    private CharacterController controller;
+    private float verticalVelocity;
+
+    private int statTimetValue;
+    private int statValue;
+    private int furtherHour;
+
+    private bool isJump;
+
+    private float jumpForce = 550f;
+    private float gravity = 1200f;
+
+    private const float INTENSITY_LIGHT = 0.8f;
+    private const float INTENSITY_NIGHT = 0f;
+    private const float TIME_STOP_STATE = 10f;
+
+    private void Start()
+    {
+        controller = GetComponent<CharacterController>();
+        MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
+        animator = GetComponent<Animator>();
+        AnimalsStat = new int[Enum.GetNames(typeof(Stat)).Length];
+
+        for (int i = 0; i < AnimalsStat.Length; i++)
+        {
+            AnimalsStat[i] = 0;
+        }
+        
+        statTimetValue = AnimalsManager.Instance.GetStatTimeValue();
+        StateTime(statTimetValue);
+    }
+
+    private void Update()
+    {
+        furtherHour = int.Parse(DateTime.Now.ToString("HH"));
+
+        if (AnimalsManager.Instance.NowHour != furtherHour)
+        {
+            statTimetValue = AnimalsManager.Instance.GetStatTimeValue();
+            StateTime(statTimetValue);
+            AnimalsManager.Instance.NowHour = furtherHour;
+        }
+
+        Vector3 moveVectorJump = Vector3.zero;
+        bool isGroundedJump = IsGrounded();
+        animator.SetBool("Grounded", isGroundedJump);
+
+        if (isGroundedJump == false)
+        {
+            verticalVelocity -= gravity * Time.deltaTime;
+        }
+        else
+        {
+            isJump = false;
+        }
+
+        moveVectorJump.y = verticalVelocity;
+        controller.Move(moveVectorJump * Time.deltaTime);
+    }
+
+    public void OnWalkClick()
+    {
+        if (statTimetValue == 5 || statTimetValue == 2)
+        {
+            OnSuccess();
+            return;
+        }
+
+        animator.SetTrigger("Walk");
+        statValue = 6;
+
+        PlayClip(AnimalsManager.Instance.audioClips[7]);
+        AnimalsStat[6]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[6]));
+    }
+
+    public void OnRunClick()
+    {
+        if (statTimetValue == 5 || statTimetValue == 2)
+        {
+            OnSuccess();
+            return;
+        }
+
+        animator.SetTrigger("Run");
+        statValue = 4;
+
+        PlayClip(AnimalsManager.Instance.audioClips[8]);
+        AnimalsStat[4]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[4]));
+    }
+
+    public void OnSomersaultClick()
+    {
+        if (statTimetValue == 5 || statTimetValue == 2)
+        {
+            OnSuccess();
+            return;
+        }
+
+        animator.SetTrigger("Somersault");
+        statValue = 7;
+
+        PlayClip(AnimalsManager.Instance.audioClips[9]);
+        AnimalsManager.Instance.AudioState.loop = false;
+        AnimalsStat[7]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[7]));
+    }
+
+    public void OnJumpClick()
+    {
+        if (statTimetValue == 5 || statTimetValue == 2)
+        {
+            OnSuccess();
+            return;
+        }
+
+        if (!isJump)
+        {
+            animator.SetTrigger("Jump");
+            isJump = true;
+            verticalVelocity = jumpForce;
+            statValue = 5;
+
+            PlayClip(AnimalsManager.Instance.audioClips[10]);
+            AnimalsManager.Instance.AudioState.loop = false;
+            AnimalsStat[5]++;
+            StartCoroutine(ChangesState(statValue, AnimalsStat[5]));
+        }
+    }
+
+    private void OnSuccess()
+    {
+        statTimetValue = 6;
+        animator.SetTrigger("Success");
+        statValue = 8;
+
+        PlayClip(AnimalsManager.Instance.audioClips[6]);
+        AnimalsManager.Instance.AudioState.loop = false;
+        AnimalsStat[8]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[8]));
+    }
+
+    public void OnFailure()
+    {
+        statTimetValue = 6;
+        animator.SetTrigger("Failure");
+        statValue = 9;
+
+        PlayClip(AnimalsManager.Instance.audioClips[11]);
+        AnimalsManager.Instance.AudioState.loop = false;
+        AnimalsStat[9]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[9]));
+    }
+
+    IEnumerator ChangesState(int stat, int amount)
+    {
+        if (!AnimalsManager.Instance.Audio.isPlaying && stat != 9)
+        {
+            AnimalsManager.Instance.Audio.Play();
+        }
+
+        yield return new WaitForSeconds(TIME_STOP_STATE);
+
+        if (stat == statValue && amount == AnimalsStat[stat])
+        {
+            statTimetValue = AnimalsManager.Instance.GetStatTimeValue();
+            StateTime(statTimetValue);
+            for (int i = 0; i < AnimalsStat.Length; i++)
+            {
+                AnimalsStat[i] = 0;
+            }
+        }
+    }
+
+    public void Enable()
+    {
+        VuforiaUnity.SetHint(VuforiaUnity.VuforiaHint.HINT_MAX_SIMULTANEOUS_IMAGE_TARGETS, 8);        
+
+        Debug.Log("Run Enable");
+        events.ShowMessage(null, null, events.ManualStartButton);
+
+        AnimalsManager.Instance.Butt.onClick.AddListener(OnJumpClick);
+        AnimalsManager.Instance.ButtSec.onClick.AddListener(OnWalkClick);
+        AnimalsManager.Instance.ButtThird.onClick.AddListener(OnRunClick);
+        AnimalsManager.Instance.ButtFourth.onClick.AddListener(OnSomersaultClick);
+
+        AnimalsManager.Instance.playerAll = GameObject.FindGameObjectsWithTag("Player");
+
+        if (AppManager.BorderImage != null)
+        {
+            AppManager.BorderImage.SetActive(false);
+        }
+    }
+
+    public void Disable()
+    {
+        AnimalsManager.Instance.Butt.onClick.RemoveListener(OnJumpClick);
+        AnimalsManager.Instance.ButtSec.onClick.RemoveListener(OnWalkClick);
+        AnimalsManager.Instance.ButtThird.onClick.RemoveListener(OnRunClick);
+        AnimalsManager.Instance.ButtFourth.onClick.RemoveListener(OnSomersaultClick);
+
+        if (gameObject != null && gameObject.GetComponentInParent<GameEvents>().gameObject != null)
+        {
+            gameObject.GetComponentInParent<GameEvents>().gameObject.tag = "Untagged";
+        }
+
+        AnimalsManager.Instance.GetFailureState();
+        Debug.Log("Run Disable");
+        events.ShowMessage(null, null, events.ManualFinishButton);
+    }
+
+    void StateTime(int stateValue)
+    {
+        if (AnimalsManager.Instance.Audio.isPlaying)
+        {
+            AnimalsManager.Instance.Audio.Stop();
+        }
+
+        switch (stateValue)
+        {
+            case 0:
+                animator.SetTrigger("Idle");
+                statValue = 0;
+
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
+
+                PlayClip(AnimalsManager.Instance.audioClips[0]);
+                Debug.Log("Morning");
+                break;
+            case 1:
+                animator.SetTrigger("Talk");
+                statValue = 2;
+
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
+                
+                PlayClip(AnimalsManager.Instance.audioClips[1]);
+                Debug.Log("SchoolLessons");
+                break;
+            case 2:
+                animator.SetTrigger("Sleep");
+                statValue = 3;
+
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
+                
+                PlayClip(AnimalsManager.Instance.audioClips[2]);
+                Debug.Log("SleepDining");
+                break;
+            case 3:
+                animator.SetTrigger("Talk");
+                statValue = 2;
+
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
+
+                PlayClip(AnimalsManager.Instance.audioClips[3]);
+                Debug.Log("Homework");
+                break;
+            case 4:
+                animator.SetTrigger("Idle2");
+                statValue = 1;
+                
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_NIGHT;
+
+                PlayClip(AnimalsManager.Instance.audioClips[4]);
+                Debug.Log("Evening");
+                break;
+            case 5:
+                animator.SetTrigger("Sleep");
+                statValue = 3;
+
+                MarkerManager.Instance.LightDay.intensity = INTENSITY_NIGHT;
+                
+                PlayClip(AnimalsManager.Instance.audioClips[5]);
+                Debug.Log("Sleep");
+                break;
+        }
+    }
+
+    private void PlayClip(AudioClip audioClip)
+    {
+        AnimalsManager.Instance.AudioState.Stop();
+        AnimalsManager.Instance.AudioState.loop = true;
+        AnimalsManager.Instance.AudioState.clip = audioClip;
+        AnimalsManager.Instance.AudioState.Play();
+    }
+
+    private bool IsGrounded()
+    {
+        Ray ray = new Ray(new Vector3(controller.bounds.center.x,
+                                      controller.bounds.center.y - controller.bounds.extents.y,
+                                      controller.bounds.center.z), Vector3.down);
+        Debug.DrawRay(ray.origin, ray.direction, Color.cyan, 1f);
+
+        return Physics.Raycast(ray, 0.3f);
+    }
+}
