@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Networking;
 namespace ArLib
 {
     public abstract class MiniGameLoader : MonoBehaviour

@@ -42,6 +42,9 @@ namespace ArLib
         public T xmlSetTemp;
         #endregion
 
+        // The address from which DataBaseMarkerLoad last fetched the marker XML.
+        public string link;
+
         #region DownloadManager
 
         /// <summary>
@@ -105,6 +108,7 @@ namespace ArLib
             float ratioOld = ratio;
             float percent = (ratioXmlComplete - ratioOld) / pathLoad.Length;
             float jointPercent = ratioOld;
+            link = pathLoad[0];
             for (int i = 0; i < pathLoad.Length; i++)
             {
                 string url = pathLoad[i];

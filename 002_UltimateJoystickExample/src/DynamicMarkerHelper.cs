@@ -5,7 +5,6 @@ using System.IO;
 using UnityEngine;
 
 using ArLib;
-using ArLib.Data;
 using Vuforia;
 
 using ArLib.Simple;
@@ -16,6 +15,8 @@ public class DynamicMarkerHelper : DynamicMarker {
     public GameObject goImageMarker;
 
     private float ratio;
+
+    private bool desible;
     
     protected override void Start()
     {

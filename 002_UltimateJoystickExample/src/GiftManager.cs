@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using UnityEngine.Networking;
-using SA.Android.Storage;
 using ArLib;
 
 public class GiftManager : MonoBehaviour

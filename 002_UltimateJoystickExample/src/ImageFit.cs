@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
-using UnityEngine.Networking;
 
 [ExecuteInEditMode]
 public class ImageFit : MonoBehaviour

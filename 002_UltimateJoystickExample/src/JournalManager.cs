@@ -4,12 +4,10 @@ using System.Security.Cryptography;
 using System.Xml.Serialization;
 using System.IO;
 using UnityEngine;
-using ArLib.Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Text;
-using UnityEngine.Networking;
 using Vuforia;
 
 public class JournalManager : MonoBehaviour {
