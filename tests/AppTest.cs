@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Xml.Linq;
+using ArLib;
+using Stubs;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in is static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test gets its own data folder and its own copy of the example's sample content, served by
+// the content server stand-in that the app's addresses reach through the proxy setting.
+public abstract class AppTest : IDisposable
+{
+    protected readonly string Data, Content;
+    private readonly string root = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
+    private readonly ContentServer server;
+
+    protected AppTest()
+    {
+        Content = Path.Combine(root, "content");
+        Data = Path.Combine(root, "data");
+        string sample = Path.Combine(AppContext.BaseDirectory, "content");
+        foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(Content, Path.GetRelativePath(sample, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        server = new ContentServer(Content);
+        HttpClient.DefaultProxy = new WebProxy(server.Url);
+        Host.Reset(Data);
+        AppManager.appStarted = false;
+        AppManager.LoaderImage = AppManager.BorderImage = null;
+    }
+
+    public void Dispose()
+    {
+        server.Dispose();
+        Directory.Delete(root, true);
+    }
+
+    protected string DataFile(string name) { return Path.Combine(Data, name); }
+    protected string ContentFile(string name) { return Path.Combine(Content, name); }
+
+    // Edits the served config (or another served XML file) in place.
+    protected void EditContent(string name, Action<XElement> edit)
+    {
+        XDocument doc = XDocument.Load(ContentFile(name));
+        edit(doc.Root);
+        doc.Save(ContentFile(name));
+    }
+
+    // Plays the preloader with the privacy notice already accepted, up to the main menu.
+    protected Scenes.Main StartApp()
+    {
+        PlayerPrefs.SetInt("NewGame", 1);
+        Scenes.Main main = null;
+        SceneManager.sceneLoaded += (scene, mode) => main = Scenes.BuildMain();
+        Scenes.BuildPreloader();
+        Assert.True(Host.RunUntil(() => main != null));
+        Host.Run(2);
+        return main;
+    }
+}
