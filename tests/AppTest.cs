@@ -32,7 +32,7 @@ public abstract class AppTest : IDisposable
             File.Copy(file, copy);
         }
         server = new ContentServer(Content);
-        HttpClient.DefaultProxy = new WebProxy(server.Url);
+        GoOnline();
         Host.Reset(Data);
         AppManager.appStarted = false;
         AppManager.LoaderImage = AppManager.BorderImage = null;
@@ -43,6 +43,13 @@ public abstract class AppTest : IDisposable
         server.Dispose();
         Directory.Delete(root, true);
     }
+
+    // Fetches fail as they do offline: the proxy address refuses connections.
+    protected void GoOffline() { HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1"); }
+    protected void GoOnline() { HttpClient.DefaultProxy = new WebProxy(server.Url); }
+
+    // Fetches fail as they do when no name resolves (a label this long is refused before any lookup).
+    protected void LoseNameResolution() { HttpClient.DefaultProxy = new WebProxy("http://" + new string('x', 70) + ".invalid"); }
 
     protected string DataFile(string name) { return Path.Combine(Data, name); }
     protected string ContentFile(string name) { return Path.Combine(Content, name); }
