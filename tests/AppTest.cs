@@ -62,6 +62,16 @@ public abstract class AppTest : IDisposable
         doc.Save(ContentFile(name));
     }
 
+    // A downloaded bundle: its file in the data folder, holding a prefab of its name.
+    protected GameObject Bundle(string alias, params Type[] components)
+    {
+        GameObject prefab = Host.Prefab(alias);
+        foreach (Type component in components) prefab.AddComponent(component);
+        Host.RegisterBundle(alias + ".unity3d", alias + ".ios", prefab);
+        File.WriteAllText(DataFile(alias + ".unity3d"), alias);
+        return prefab;
+    }
+
     // Plays the preloader with the privacy notice already accepted, up to the main menu.
     protected Scenes.Main StartApp()
     {

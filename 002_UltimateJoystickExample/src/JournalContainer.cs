@@ -575,14 +575,14 @@ public class JournalContainer : MonoBehaviour {
             if (isError)
             {
                 // When the failure came earlier in the pass, reaching the last bundle wipes the
-                // saved record through Delete. isError is then cleared, so the Delete after the
-                // loop does not run again.
+                // saved record through Delete and ends the pass, so the record is not written
+                // again after the loop.
                 if (i == bundleSerialized.Count - 1)
                 {
                     JournalManager.Instance.RepeatingBundle(bundleSerialized[i]);
                     Delete();
 
-                    isError = false;
+                    yield break;
                 }
                 else
                 {
@@ -768,7 +768,7 @@ public class JournalContainer : MonoBehaviour {
         PlayerPrefs.Save();
 
         // isError is still true here only when the last bundle failed, because otherwise the
-        // loop's isError branch cleared it. Delete then clears the record written just above.
+        // loop's isError branch ended the pass. Delete then clears the record written just above.
         if (isError)
         {
             Delete();
