@@ -38,7 +38,7 @@ public abstract class AppTest : IDisposable
         AppManager.LoaderImage = AppManager.BorderImage = null;
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         server.Dispose();
         Directory.Delete(root, true);

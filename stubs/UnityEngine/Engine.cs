@@ -55,6 +55,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (GameObject go in objects)
+            {
+                go.m_destroyed = true;
+                foreach (Component c in go.m_components) c.m_destroyed = true;
+            }
             objects.Clear();
             startQueue.Clear();
             coroutines.Clear();
