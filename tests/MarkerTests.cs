@@ -6,6 +6,7 @@ using Stubs;
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using Vuforia;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -294,5 +295,265 @@ public class MarkerTests : AppTest
         int triggers = other.GetComponent<Animator>().triggers.Count;
         Button("ButtonMaster").onClick.Invoke();
         Assert.Equal(triggers + 1, other.GetComponent<Animator>().triggers.Count);
+    }
+
+    private GameObject Model()
+    {
+        GameObject model = null;
+        Host.Scene(() =>
+        {
+            model = Bundle("model_3dms");
+            model.AddComponent<MarkerHelper>().NameMarker = "Robot";
+            Scenes.Child(model, "Body", typeof(MeshRenderer)).transform.localRotation = Quaternion.Euler(10, 0, 0);
+        });
+        ShootUI("moveandshotui_3dms", "Button1", "Button2", "Button3", "Button4");
+        OpenCamera();
+        Track("Model_3DMS", Status.TRACKED);
+        return MarkerManager.Instance.StabilizationGO;
+    }
+
+    [Fact]
+    public void LostModelStaysBeforeTheCameraToBeTurnedZoomedReturnedAndDeleted()
+    {
+        GameObject model = Model();
+        Assert.Same(Marker("model_3dms").transform, model.transform.parent);
+        Assert.Equal("Robot", GameObject.FindGameObjectWithTag("ShootUI").GetComponentInChildren<Text>(true).text);
+
+        Track("Model_3DMS", Status.NOT_FOUND);
+        Assert.Same(Camera.main.transform, model.transform.parent);
+        Assert.True(main.markers.UiDeleteGO.activeSelf);
+        Host.RunSeconds(2);
+        Assert.True(new Vector3(0, 0, 1000) == model.transform.localPosition);
+
+        Host.Touch(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(10, 500) });
+        Host.Frame();
+        Assert.Equal(new Vector3(20, 350, 0).ToString(), model.transform.localEulerAngles.ToString());
+        Host.Touch(new Touch { deltaPosition = new Vector2(-5000, 0) }, new Touch { position = new Vector2(100, 0) });
+        Host.Frame();
+        Assert.Equal(5500, model.transform.localPosition.z);
+        Host.Touch(new Touch(), new Touch { position = new Vector2(10000, 0), deltaPosition = new Vector2(10000, 0) });
+        Host.Frame();
+        Assert.Equal(500, model.transform.localPosition.z);
+
+        Marker("model_3dms").transform.position = model.transform.position;
+        Track("Model_3DMS", Status.TRACKED);
+        Assert.Same(Marker("model_3dms").transform, model.transform.parent);
+        Assert.True(Vector3.zero == model.transform.localPosition);
+
+        Track("Model_3DMS", Status.NOT_FOUND);
+        main.markers.UiDeleteGO.GetComponent<Button>().onClick.Invoke();
+        Host.Frame();
+        Assert.False(model);
+        Assert.Null(GameObject.FindGameObjectWithTag("ShootUI"));
+        Assert.False(MarkerManager.Instance.AssetBundleGO || MarkerManager.Instance.AssetBundleUI);
+        Assert.True(main.menu.border.activeSelf);
+    }
+
+    [Fact]
+    public void BackToMenuDropsALostModel()
+    {
+        GameObject model = Model();
+        Track("Model_3DMS", Status.NOT_FOUND);
+
+        main.menu.BackToMenu();
+        Host.Frame();
+
+        Assert.False(model);
+        Assert.False(main.markers.UiDeleteGO.activeSelf);
+    }
+
+    [Fact]
+    public void GifOverlayShowsItsMeshAndSoundAfterItsDelayAndRepeatsTheSound()
+    {
+        Host.Scene(() =>
+        {
+            GameObject cover = Bundle("cover1", typeof(PlayTheGif));
+            GameObject render = Scenes.Child(cover, "Render", typeof(MeshRenderer), typeof(AudioSource));
+            render.GetComponent<MeshRenderer>().enabled = false;
+            render.GetComponent<AudioSource>().clip = Clip("song", 1);
+            cover.GetComponent<PlayTheGif>().ObgectRender = render;
+        });
+        OpenCamera();
+        Track("cover1", Status.EXTENDED_TRACKED);
+        PlayTheGif gif = Marker("cover1").GetComponentInChildren<PlayTheGif>();
+        AudioSource sound = gif.GetComponentInChildren<AudioSource>();
+
+        Host.RunSeconds(1.2f);
+        Assert.False(gif.GetComponentInChildren<MeshRenderer>().enabled || sound.isPlaying);
+        Host.RunSeconds(0.6f);
+        Assert.True(gif.GetComponentInChildren<MeshRenderer>().enabled && sound.isPlaying);
+        Host.RunSeconds(3);
+        Assert.Equal(2, sound.plays);
+    }
+
+    private PlayTheVideo Video()
+    {
+        Host.Scene(() =>
+        {
+            GameObject cover = Bundle("cover1", typeof(MeshRenderer), typeof(AudioSource), typeof(VideoPlayer), typeof(PlayTheVideo));
+            cover.GetComponent<AudioSource>().clip = Clip("song", 1);
+        });
+        OpenCamera();
+        Track("cover1", Status.EXTENDED_TRACKED);
+        return Marker("cover1").GetComponentInChildren<PlayTheVideo>();
+    }
+
+    [Fact]
+    public void VideoOverlayPlaysTheVideoSavedForItsMarker()
+    {
+        File.WriteAllText(DataFile("cover1.mp4"), "MP4");
+
+        PlayTheVideo video = Video();
+
+        Assert.Equal(DataFile("cover1.mp4"), video.GetComponent<VideoPlayer>().url);
+        Assert.True(video.GetComponent<VideoPlayer>().isPlaying && video.GetComponent<MeshRenderer>().enabled);
+        Assert.True(video.GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
+    public void VideoOverlayWithoutItsFileHidesAndRaisesTheInternetPopup()
+    {
+        PlayTheVideo video = Video();
+
+        Assert.False(video.GetComponent<MeshRenderer>().enabled);
+        Assert.True(main.popupMessage.activeSelf && main.popups.panelMessage[0].activeSelf);
+    }
+
+    [Fact]
+    public void OverlaysShowTheStartMessageOnEnableAndTheFinishMessageOnDisable()
+    {
+        main = StartApp();
+        GameEvents events = null;
+        (Action enable, Action disable)[] overlays = null;
+        Host.Scene(() =>
+        {
+            GameObject overlay = new GameObject("Overlay", typeof(AudioSource), typeof(VideoPlayer), typeof(MeshRenderer));
+            events = overlay.AddComponent<GameEvents>();
+            overlay.GetComponent<AudioSource>().clip = Clip("song", 1);
+            var gif = overlay.AddComponent<PlayTheGif>();
+            gif.ObgectRender = overlay;
+            var video = overlay.AddComponent<PlayTheVideo>();
+            var cover = overlay.AddComponent<PlayTheCover>();
+            gif.events = video.events = cover.events = events;
+            overlays = new (Action, Action)[] { (gif.Enable, gif.Disable), (video.Enable, video.Disable), (cover.Enable, cover.Disable) };
+            overlay.transform.SetParent(main.camera.transform);
+        });
+        events.SetMessageAction(UiMessagesScript.ShowMessage);
+        Host.Frame();
+        Assert.Equal(0.8f, MarkerManager.Instance.LightDay.intensity);
+
+        foreach (var overlay in overlays)
+        {
+            UiMessagesScript.CloseMessage();
+            main.menu.border.SetActive(true);
+            overlay.enable();
+            Assert.True(UiMessagesScript.message.gameObject.activeSelf && UiMessagesScript.buttonOk.gameObject.activeSelf);
+            Assert.Same(events.ManualStartButton, UiMessagesScript.buttonOk.onClick);
+            Assert.False(main.menu.border.activeSelf);
+            Assert.Equal(1, VuforiaUnity.hints[VuforiaUnity.VuforiaHint.HINT_MAX_SIMULTANEOUS_IMAGE_TARGETS]);
+            overlay.disable();
+            Assert.Same(events.ManualFinishButton, UiMessagesScript.buttonOk.onClick);
+        }
+        events.CloseMessage();
+    }
+
+    [Fact]
+    public void PhotoIsSavedAsAJpegOfTheScreenAndShared()
+    {
+        main = StartApp();
+        Host.SetScreen(64, 48);
+        ShareHelper share = null;
+        Host.Scene(() =>
+        {
+            share = new GameObject("Share", typeof(ScreenShare)).AddComponent<ShareHelper>();
+            share.GetComponent<ScreenShare>().shareText = "Look!";
+            share.ButtonBack = Scenes.Child(null, "Back");
+            share.ButtonShare = Scenes.Child(null, "ShareButton");
+            share.ButtonClose = Scenes.Child(null, "Close");
+            share.Share = Scenes.Child(null, "ShareMenu");
+            share.LogFenvinor = Scenes.Child(null, "Logo");
+            share.ScreenImage = Scenes.Child(null, "Screen", typeof(RawImage));
+        });
+        Host.Frame();
+
+        share.SetScreen();
+        Assert.False(share.ButtonBack.activeSelf || share.Share.activeSelf);
+        Host.Run(3);
+
+        byte[] jpeg = File.ReadAllBytes(DataFile("shoot.jpg"));
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
+        Assert.Equal(new byte[] { 0xFF, 0xD9 }, jpeg.Skip(jpeg.Length - 2));
+        int frame = Enumerable.Range(0, jpeg.Length - 1).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xC0);
+        Assert.Equal(new byte[] { 0, 48, 0, 64 }, jpeg.Skip(frame + 5).Take(4));
+        Assert.Equal(64, share.ScreenImage.GetComponent<RawImage>().texture.width);
+        Assert.True(share.ScreenImage.activeSelf && share.ButtonShare.activeSelf && share.LogFenvinor.activeSelf);
+        Assert.False(GameObject.Find("BackgroundPlane").GetComponent<MeshRenderer>().enabled);
+
+        share.GetComponent<ScreenShare>().SharePhoto();
+        Host.Run(2);
+        string intent = Host.Logs.Single(l => l.StartsWith("startActivity"));
+        Assert.Contains("ACTION_SEND", intent);
+        Assert.Contains("file://" + DataFile("shoot.jpg"), intent);
+        Assert.Contains("Look!", intent);
+        Assert.True(share.ButtonBack.activeSelf && share.Share.activeSelf);
+        Assert.False(share.ScreenImage.activeSelf || share.LogFenvinor.activeSelf);
+        Assert.True(GameObject.Find("BackgroundPlane").GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void CameraFocusIsContinuousAfterStartResumeAndATriggeredFocus()
+    {
+        Host.Scene(() =>
+        {
+            new GameObject("Focus").AddComponent<Autofocus>();
+            new GameObject("Macro").AddComponent<VuforiaFocusMode>().focusMode = CameraDevice.FocusMode.FOCUS_MODE_MACRO;
+        });
+        Host.Frame();
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_MACRO, CameraDevice.Instance.focusMode);
+
+        Host.StartCamera();
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.focusMode);
+        Object.FindObjectsOfType<Autofocus>()[0].TriggerAutoFocus();
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO, CameraDevice.Instance.focusMode);
+        Host.RunSeconds(1.1f);
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.focusMode);
+
+        CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_NORMAL);
+        Host.PauseCamera(true);
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_NORMAL, CameraDevice.Instance.focusMode);
+        Host.PauseCamera(false);
+        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.focusMode);
+    }
+
+    [Fact]
+    public void MarkerPanelsShowOnceAndNotMagnetOnlyAfterStatistics()
+    {
+        main = StartApp();
+        MarkerManager markers = main.markers;
+        Animator instruction = markers.InstructionMarker.GetComponent<Animator>();
+        Animator magnet = markers.MagnetNotPanel.GetComponent<Animator>();
+
+        markers.ShowAndHideNotmagnet();
+        markers.ShowAndHideInstructionMarker();
+        Host.RunSeconds(3.1f);
+        Assert.Equal(new[] { "Show", "Hide", "Show", "Hide" }, instruction.triggers);
+        Assert.Equal("Вращай", markers.InstructionMarker.GetComponentInChildren<Text>(true).text);
+        Assert.False(markers.InstructionMarker.activeSelf);
+        Assert.Empty(magnet.triggers);
+
+        markers.ShowAndHideStatisticsMarker();
+        Host.RunSeconds(3);
+        markers.ShowAndHideStatisticsMarker();
+        markers.ShowAndHideInstructionMarker();
+        Host.RunSeconds(3);
+        Assert.Equal(new[] { "Show", "Hide" }, markers.StatisticsPanel.GetComponent<Animator>().triggers);
+        Assert.Equal(4, instruction.triggers.Count);
+
+        markers.ShowAndHideNotmagnet();
+        markers.ShowAndHideNotmagnet();
+        Host.RunSeconds(2);
+        Assert.Equal(new[] { "Show", "Hide" }, magnet.triggers);
+        markers.ShowAndHideNotmagnet();
+        Assert.Equal(3, magnet.triggers.Count);
     }
 }
