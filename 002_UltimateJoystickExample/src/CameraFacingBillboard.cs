@@ -22,7 +22,7 @@ public class CameraFacingBillboard : MonoBehaviour
         transform.LookAt (transform.position + rot * Vector3.forward, rot * Vector3.up);
         // After the view direction is matched, the object is tilted a quarter turn about the
         // camera's right axis.
-        transform.Rotate (m_Camera.transform.right, -90f);
+        transform.Rotate (m_Camera.transform.right, -90f, Space.World);
         Vector3 euler = rot.eulerAngles;
 
         rot.eulerAngles = euler;

@@ -66,6 +66,7 @@ public class MoveModelScript : MonoBehaviour {
 		transform.position = new Vector3 (Mathf.Lerp (transform.position.x, stopPos.x, t), Mathf.Lerp (transform.position.y, stopPos.y, t), Mathf.Lerp (transform.position.z, stopPos.z, t));
 
 		if (t > 1f) {
+			Vector3 tmp = startPos;
 			transform.position = stopPos;
 			startPos = stopPos;
 			if (flag != null)
@@ -74,10 +75,7 @@ public class MoveModelScript : MonoBehaviour {
 				sound.PlaySound (false);
 
 			if (loop) {
-				Vector3 tmp = stopPos;
-				stopPos = startPos;
-				startPos = tmp;
-				MoveTo (stopPos);
+				MoveTo (tmp);
 			}
 		}
 	}

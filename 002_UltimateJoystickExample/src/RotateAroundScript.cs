@@ -26,7 +26,7 @@ public class RotateAroundScript : MonoBehaviour {
 				t += Time.deltaTime;
 			else
 				t = 1f;
-			Vector3 axis2 = transform.InverseTransformDirection(axis);
+			Vector3 axis2 = transform.TransformDirection(axis);
 			float angle = Mathf.LerpAngle (angle_old, angle_new, t);
 			transform.RotateAround (center.transform.position, axis2, angle);
 		} else
