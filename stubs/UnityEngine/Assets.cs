@@ -22,6 +22,8 @@ namespace UnityEngine
 
     public sealed class WWW : IDisposable
     {
+        private AssetBundle bundle;
+
         public WWW(string url)
         {
             this.url = url;
@@ -53,7 +55,8 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public float progress { get { return 1; } }
         public bool isDone { get { return true; } }
-        public AssetBundle assetBundle { get { return AssetBundle.Open(new Uri(url).Segments.Last()); } }
+        // As in Unity: null when the download failed, and the same bundle on every read.
+        public AssetBundle assetBundle { get { return error != null ? null : bundle ?? (bundle = AssetBundle.Open(new Uri(url).Segments.Last())); } }
         public void Dispose() { }
     }
 
