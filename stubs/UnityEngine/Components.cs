@@ -173,7 +173,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { triggers.Add(name); }
         public void SetBool(string name, bool value) { trueBools.Remove(name); if (value) trueBools.Add(name); }
-        public bool GetBool(string name) { return trueBools.Contains(name); }
         public void Play(string stateName) { state = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
     }

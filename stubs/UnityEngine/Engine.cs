@@ -37,7 +37,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get { return Engine.DeltaTime; } }
-        public static int frameCount { get { return Engine.frame; } }
     }
 
     internal static class Engine
@@ -320,7 +319,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var clone = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var clone = new GameObject(source.name) { tag = source.tag };
             clone.m_activeSelf = source.m_activeSelf;
             if (source.transform is RectTransform) clone.AddComponent<RectTransform>();
             clone.transform.CopyLocal(source.transform);
