@@ -319,8 +319,10 @@ public class MarkerTests : AppTest
         Assert.Same(Marker("model_3dms").transform, model.transform.parent);
         Assert.Equal("Robot", GameObject.FindGameObjectWithTag("ShootUI").GetComponentInChildren<Text>(true).text);
 
+        Vector3 size = model.transform.lossyScale;
         Track("Model_3DMS", Status.NOT_FOUND);
         Assert.Same(Camera.main.transform, model.transform.parent);
+        Assert.True(size == model.transform.lossyScale);
         Assert.True(main.markers.UiDeleteGO.activeSelf);
         Host.RunSeconds(2);
         Assert.True(new Vector3(0, 0, 1000) == model.transform.localPosition);
@@ -335,7 +337,6 @@ public class MarkerTests : AppTest
         Host.Frame();
         Assert.Equal(500, model.transform.localPosition.z);
 
-        Marker("model_3dms").transform.position = model.transform.position;
         Track("Model_3DMS", Status.TRACKED);
         Assert.Same(Marker("model_3dms").transform, model.transform.parent);
         Assert.True(Vector3.zero == model.transform.localPosition);
@@ -407,6 +408,7 @@ public class MarkerTests : AppTest
 
         Assert.Equal(DataFile("cover1.mp4"), video.GetComponent<VideoPlayer>().url);
         Assert.True(video.GetComponent<VideoPlayer>().isPlaying && video.GetComponent<MeshRenderer>().enabled);
+        Assert.False(main.loader.activeSelf);
         Assert.True(video.GetComponent<AudioSource>().isPlaying);
     }
 

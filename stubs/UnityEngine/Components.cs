@@ -3,7 +3,7 @@
  * of its own on first access), MeshFilter, Camera (main is the enabled one tagged MainCamera),
  * Light, Projector, Canvas, CanvasGroup, colliders, CharacterController (moves and stops on a
  * collider below it), Rigidbody, Physics.Raycast against collider bounds, Animator (keeps what is
- * set on it) and AudioSource (playing until its clip's length has passed).
+ * set on it) and AudioSource (playing until its clip's length has passed; volume kept in 0..1).
  */
 using System;
 using System.Collections.Generic;
@@ -184,7 +184,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
+        private float m_volume = 1;
+        public float volume { get { return m_volume; } set { m_volume = Mathf.Clamp01(value); } }
         public int plays;
 
         public bool isPlaying { get { return playing && (loop || Engine.time < endTime) || Engine.time < oneShotEnd; } }

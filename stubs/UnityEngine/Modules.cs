@@ -1,7 +1,8 @@
 /*
  * Stand-in for UnityEngine.SceneManagement (scene loads end the frame), UnityEngine.Video's
- * VideoPlayer (plays a url whose file exists, else raises errorReceived) and the Android bridge
- * (AndroidJavaObject and AndroidJavaClass keep what is set on them; startActivity logs the intent).
+ * VideoPlayer (plays a url whose file exists, raising started and then prepareCompleted as Unity
+ * does, else raises errorReceived) and the Android bridge (AndroidJavaObject and AndroidJavaClass
+ * keep what is set on them; startActivity logs the intent).
  */
 using System.Collections.Generic;
 using System.IO;
@@ -66,9 +67,9 @@ namespace UnityEngine.Video
                 errorReceived?.Invoke(this, "Cannot read file " + url);
                 return;
             }
-            prepareCompleted?.Invoke(this);
             isPlaying = true;
             started?.Invoke(this);
+            prepareCompleted?.Invoke(this);
         }
     }
 }

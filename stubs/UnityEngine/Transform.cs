@@ -1,6 +1,7 @@
 /*
  * Stand-in for UnityEngine.Transform and RectTransform: a parent and children with local position,
  * rotation and scale, and world values worked out from them with real vector and quaternion math.
+ * SetParent keeps the world position, rotation and scale unless told otherwise, as Unity's does.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -34,6 +35,7 @@ namespace UnityEngine
         {
             Vector3 pos = position;
             Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
             Engine.ChangeActivation(gameObject, () =>
             {
                 m_parent?.m_children.Remove(this);
@@ -44,6 +46,8 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
+                Vector3 parentScale = p == null ? Vector3.one : p.lossyScale;
+                m_localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
             }
         }
 

@@ -2,10 +2,13 @@
  * Stand-in for the Vuforia engine, written from this project's calls. The host starts or pauses
  * the camera and reports a target's status; DataSet.Load reads the target names of a Vuforia
  * dataset XML (and needs its .dat beside it); ActivateDataSet makes one `new GameObject()` with a
- * TrackableBehaviour per target. Hints, the configuration and the focus mode keep their values.
+ * TrackableBehaviour per target, its uniform scale the larger side of the target's `size`, as
+ * Vuforia sizes a target's object (1 without a size). Hints, the configuration and the focus mode
+ * keep their values.
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -22,6 +25,7 @@ namespace Vuforia
     public class Trackable
     {
         public string Name { get; internal set; }
+        internal float size = 1;
     }
 
     public class TrackableBehaviour : MonoBehaviour
@@ -56,7 +60,13 @@ namespace Vuforia
             try
             {
                 foreach (XElement target in XDocument.Load(path).Descendants().Where(e => e.Name.LocalName.EndsWith("Target")))
-                    if (target.Attribute("name") != null) trackables.Add(new Trackable { Name = target.Attribute("name").Value });
+                    if (target.Attribute("name") != null)
+                        trackables.Add(new Trackable
+                        {
+                            Name = target.Attribute("name").Value,
+                            size = target.Attribute("size") == null ? 1 : target.Attribute("size").Value
+                                .Split(' ', StringSplitOptions.RemoveEmptyEntries).Max(v => float.Parse(v, CultureInfo.InvariantCulture))
+                        });
                 return true;
             }
             catch (XmlException)
@@ -84,7 +94,11 @@ namespace Vuforia
             if (active.Contains(dataSet)) return false;
             active.Add(dataSet);
             foreach (Trackable trackable in dataSet.trackables)
-                new GameObject().AddComponent<TrackableBehaviour>().Trackable = trackable;
+            {
+                var target = new GameObject();
+                target.transform.localScale = Vector3.one * trackable.size;
+                target.AddComponent<TrackableBehaviour>().Trackable = trackable;
+            }
             return true;
         }
     }
