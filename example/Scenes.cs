@@ -137,6 +137,7 @@ public static class Scenes
             scene.popupMessage.SetActive(false);
             scene.popups.popupMessage = scene.popupMessage;
             scene.popups.panelMessage = new[] { Child(scene.popupMessage, "Internet"), Child(scene.popupMessage, "Remove") };
+            Array.ForEach(scene.popups.panelMessage, panel => panel.SetActive(false));
             scene.popups.textPanel = Add<Text>(scene.popupMessage, "Text");
             scene.popups.butttonYes = scene.yesButton = Child(scene.popupMessage, "Yes", typeof(Button));
             scene.popups.textVersion = Add<Text>(ui, "Version");
@@ -179,6 +180,8 @@ public static class Scenes
             scene.menu.border.SetActive(false);
             scene.menu.screenShare = Child(ui, "ScreenShare");
             scene.menu.backMenu = Child(ui, "BackMenu");
+            scene.menu.screenShare.SetActive(false);
+            scene.menu.backMenu.SetActive(false);
             scene.menu.instructnMarker = Child(ui, "InstructionMarker", typeof(Animator));
             Add<Text>(scene.menu.instructnMarker, "Text");
             scene.menu.JournalCanvas = scene.journalCanvas;
@@ -193,6 +196,8 @@ public static class Scenes
             UiMessagesScript.message = Add<RawImage>(ui, "Message");
             UiMessagesScript.buttonImg = Add<RawImage>(ui, "MessageButton");
             UiMessagesScript.buttonOk = Add<Button>(ui, "MessageOk");
+            foreach (Component part in new Component[] { UiMessagesScript.message, UiMessagesScript.buttonImg, UiMessagesScript.buttonOk })
+                part.gameObject.SetActive(false);
         });
         return scene;
     }

@@ -320,13 +320,17 @@ public class MainMenuTests : AppTest
         Assert.Equal("0.1.1", popups.textVersion.text);
 
         popups.OnClick(TypeMessage.Internet);
-        Assert.True(main.popupMessage.activeSelf && popups.panelMessage[0].activeSelf);
+        Assert.True(main.popupMessage.activeSelf && popups.panelMessage[0].activeSelf && !popups.panelMessage[1].activeSelf);
         popups.ClosePopupMessage();
         popups.OnClick(TypeMessage.RemoveBundle);
         Assert.True(popups.panelMessage[1].activeSelf && !popups.panelMessage[0].activeSelf);
         popups.ClosePopupMessage();
         Assert.False(main.popupMessage.activeSelf || popups.panelMessage[1].activeSelf);
 
+        popups.ShowPopup();
+        popups.FoundBundleLoad("cover1");
+        Host.Run(2);
+        popups.ShowPopup();
         popups.ShowPopup();
         popups.FoundBundleLoad("model_3dms");
         Host.Run(2);
@@ -336,6 +340,8 @@ public class MainMenuTests : AppTest
         popups.UpdateLoadContentPopup();
         Assert.True(Host.RunUntil(() => download.texts[1].text == "100%", 100));
         Assert.Equal("model_3dms", File.ReadAllText(DataFile("model_3dms.unity3d")));
+        Assert.False(File.Exists(DataFile("cover1.unity3d")));
+        Assert.Equal("1|1%1|", PlayerPrefs.GetString("Journal 2"));
         Assert.Equal("ОК", download.donwloadButton.GetComponentInChildren<Text>().text);
 
         popups.inLarder();

@@ -94,6 +94,7 @@ public class PopupManager : MonoBehaviour
 
                 JournalContainer jC = popupDowloadMessage.GetComponent<JournalContainer>();
                 jC.JournalSerialized = journalSerialized;
+                jC.BundleSerialized.Clear();
 
                 foreach (var item2 in journalSerialized.Bundle)
                 {
