@@ -196,8 +196,9 @@ public static class Scenes
             UiMessagesScript.message = Add<RawImage>(ui, "Message");
             UiMessagesScript.buttonImg = Add<RawImage>(ui, "MessageButton");
             UiMessagesScript.buttonOk = Add<Button>(ui, "MessageOk");
-            foreach (Component part in new Component[] { UiMessagesScript.message, UiMessagesScript.buttonImg, UiMessagesScript.buttonOk })
-                part.gameObject.SetActive(false);
+            UiMessagesScript.message.gameObject.SetActive(false);
+            UiMessagesScript.buttonImg.gameObject.SetActive(false);
+            UiMessagesScript.buttonOk.gameObject.SetActive(false);
         });
         return scene;
     }

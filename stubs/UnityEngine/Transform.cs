@@ -46,8 +46,7 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
-                Vector3 parentScale = p == null ? Vector3.one : p.lossyScale;
-                m_localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
+                m_localScale = p == null ? scale : Divide(scale, p.lossyScale);
             }
         }
 
@@ -124,10 +123,10 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            Vector3 s = lossyScale;
-            Vector3 local = Quaternion.Inverse(rotation) * (point - position);
-            return new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
+            return Divide(Quaternion.Inverse(rotation) * (point - position), lossyScale);
         }
+
+        private static Vector3 Divide(Vector3 a, Vector3 b) { return new Vector3(a.x / b.x, a.y / b.y, a.z / b.z); }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }

@@ -64,8 +64,8 @@ namespace Vuforia
                         trackables.Add(new Trackable
                         {
                             Name = target.Attribute("name").Value,
-                            size = target.Attribute("size") == null ? 1 : target.Attribute("size").Value
-                                .Split(' ', StringSplitOptions.RemoveEmptyEntries).Max(v => float.Parse(v, CultureInfo.InvariantCulture))
+                            size = target.Attribute("size")?.Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                                .Max(v => float.Parse(v, CultureInfo.InvariantCulture)) ?? 1
                         });
                 return true;
             }
