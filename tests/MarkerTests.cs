@@ -350,6 +350,21 @@ public class MarkerTests : AppTest
         Assert.True(main.menu.border.activeSelf);
     }
 
+    // A body already at the turn angle sets the turn flag on the way; the model still arrives.
+    [Fact]
+    public void ModelWhoseBodyFacesTheTurnAngleStillArrivesBeforeTheCameraAndBack()
+    {
+        GameObject model = Model();
+        model.transform.GetChild(0).localRotation = Quaternion.Euler(0, 180, 0);
+        Track("Model_3DMS", Status.NOT_FOUND);
+        Host.RunSeconds(2);
+        Assert.True(new Vector3(0, 0, 1000) == model.transform.localPosition);
+
+        Track("Model_3DMS", Status.TRACKED);
+        Host.RunSeconds(2);
+        Assert.True(Vector3.zero == model.transform.localPosition);
+    }
+
     [Fact]
     public void BackToMenuDropsALostModel()
     {

@@ -64,7 +64,7 @@ namespace ArLib
             if (!IsMover) return;
             if (Vector3.Distance(MoverPoint, transform.gameObject.transform.localPosition) < ChaseLenght)
             {
-                while (transform.gameObject.transform.localRotation.Equals(Quaternion.Euler(Vector3.zero)) && isTurn == true)
+                if (transform.gameObject.transform.localRotation.Equals(Quaternion.Euler(Vector3.zero)) && isTurn == true)
                 {
                     UpdateRotation();
                 }

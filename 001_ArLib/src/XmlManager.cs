@@ -97,6 +97,7 @@ namespace ArLib
                 }
 
             }
+            www.Dispose();
         }
 
         public IEnumerator DataBaseMarkerLoad(string[] pathLoad, string[] nameMarker, Image progressBarImage, Text textpB, float ratio, Action<float> resultRatio,float ratioXmlComplete = 1.0f)
@@ -171,6 +172,7 @@ namespace ArLib
                         IsError = true;
                     }
                 }
+                www.Dispose();
             }
         }
 
@@ -229,6 +231,7 @@ namespace ArLib
             {
                 IsError = true;
                 Debug.Log(www.error);
+                www.Dispose();
                 yield break;
             }
             else
@@ -258,6 +261,7 @@ namespace ArLib
                 if (!IsInsideDataPath(savePath))
                 {
                     IsError = true;
+                    www.Dispose();
                     yield break;
                 }
                 File.WriteAllBytes(savePath, bytes);
@@ -265,6 +269,7 @@ namespace ArLib
             else
             {
                 IsError = true;
+                www.Dispose();
                 yield break;
             }
 
@@ -406,12 +411,13 @@ namespace ArLib
                     resultRatio(ratio);
                     IsError = true;
                     Debug.Log(www.error);
+                    www.Dispose();
                     yield break;
                 }
                 else
                 {
                     if (bundleSerialized[i].gifurl != null || bundleSerialized[i].videourl != null
-                        || bundleSerialized[i].imageurl != null || bundleSerialized[i].formatModel != null)
+                        || bundleSerialized[i].imageurl != null || bundleSerialized[i].modelurl != null)
                         ExistsBundles(i, bundleSerialized, (percent / countPercent), ratioXmlComplete, ref progressBarImage, ref textpB, ref jointPercent, ref ratio);
                     else
                         ExistsBundles(i, bundleSerialized, percent, ratioXmlComplete, ref progressBarImage, ref textpB, ref jointPercent, ref ratio);
@@ -428,6 +434,7 @@ namespace ArLib
                     resultRatio(ratio);
                     IsError = true;
                     Debug.Log("Not save file " + bundleSerialized[i].alias);
+                    www.Dispose();
                     yield break;
                 }
                 www.Dispose();

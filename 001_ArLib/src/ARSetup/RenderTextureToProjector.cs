@@ -22,7 +22,7 @@ namespace ArLib.ARSetup
         getRenderTextureSize.x = 1024;
         getRenderTextureSize.y = 1024 * getHeightScale;
       }
-      else if ( Screen.width > 512 )
+      else
       {
         getRenderTextureSize.x = 512;
         getRenderTextureSize.y = 512 * getHeightScale;
