@@ -1,7 +1,7 @@
 /*
  * The host's part, which Unity's player and Vuforia's camera play in the real app: reset the
  * engine, build a scene (Awake and OnEnable once it is read in), make prefabs, run frames, set the
- * data folder, version, screen and input, start or pause the camera, report a target's status and
+ * data folder, version, platform, screen and input, start or pause the camera, report a target's status and
  * register the content of bundle files. Tests share this static state: run them one at a time.
  */
 using System;
@@ -20,7 +20,7 @@ namespace Stubs
         public static List<string> OpenedUrls { get { return Application.openedUrls; } }
         public static bool QuitRequested { get { return Application.quitRequested; } }
 
-        public static void Reset(string dataFolder, string version = "1.0")
+        public static void Reset(string dataFolder, string version = "1.0", RuntimePlatform platform = RuntimePlatform.Android)
         {
             Engine.Reset();
             Application.Reset();
@@ -29,6 +29,7 @@ namespace Stubs
             Application.persistentDataPath = dataFolder;
             Application.dataPath = Path.Combine(dataFolder, "Assets");
             Application.version = version;
+            Application.platform = platform;
             Directory.CreateDirectory(dataFolder);
             PlayerPrefs.Reset();
             AssetBundle.Reset();

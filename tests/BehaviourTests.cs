@@ -103,6 +103,8 @@ public class BehaviourTests : AppTest
             aim = new GameObject("Tank").AddComponent<SetGunAngle>();
             aim.tower = turner(aim.gameObject, "Tower", Vector3.up);
             aim.gun = turner(aim.tower.gameObject, "Gun", Vector3.right);
+            aim.gun.center = aim.tower.gameObject;
+            aim.gun.transform.localPosition = Vector3.forward;
         });
         Near(new Vector3(45, 45), aim.GetGunAngle(new Vector3(1, 1, 1)));
         Near(new Vector3(-45, 45), aim.GetGunAngle(new Vector3(1, 1, -1)));
@@ -116,7 +118,8 @@ public class BehaviourTests : AppTest
         Assert.False(aim.TowerRotationInProcess || aim.GunRotationInProcess);
         Assert.True(aim.tower.transform.localRotation == Quaternion.Euler(0, 90, 0));
         Assert.True(aim.gun.transform.localRotation == Quaternion.Euler(30, 0, 0));
-        Near(Vector3.zero, aim.gun.transform.localPosition);
+        // The gun turns about the tower: it keeps its distance and ends where the angle puts it.
+        Near(Quaternion.Euler(30, 0, 0) * Vector3.forward, aim.gun.transform.localPosition);
     }
 
     [Fact]
@@ -386,11 +389,13 @@ public class BehaviourTests : AppTest
         UiMessagesScript.CloseMessage();
 
         var text = new Texture2D(4, 4);
+        var button = new Texture2D(2, 2);
         var callback = new Button.ButtonClickedEvent();
-        game.ShowMessage(text, new Texture2D(2, 2), callback);
+        game.ShowMessage(text, button, callback);
         Assert.True(UiMessagesScript.message.gameObject.activeSelf);
         Assert.Same(text, UiMessagesScript.message.texture);
         Assert.True(UiMessagesScript.buttonImg.gameObject.activeSelf);
+        Assert.Same(button, UiMessagesScript.buttonImg.texture);
         Assert.Same(callback, UiMessagesScript.buttonOk.onClick);
         Assert.False(border.activeSelf);
 

@@ -157,5 +157,14 @@ public class LibraryTests : AppTest
         Host.Scene(() => load = new GameObject("Load").AddComponent<LoadScript>());
         Host.Run(3);
         Assert.Equal(new[] { "AssetBundleManifest" }, load.Dependencies);
+
+        // On iOS the manifest is the one named after the iOS folder.
+        Host.Reset(Data, "1.0", RuntimePlatform.IPhonePlayer);
+        Directory.CreateDirectory(ContentFile("files/ios"));
+        File.WriteAllText(ContentFile("files/ios/ios"), "MANIFEST");
+        Host.RegisterBundle("ios", "ios", new AssetBundleManifest("game"));
+        Host.Scene(() => load = new GameObject("Load").AddComponent<LoadScript>());
+        Host.Run(3);
+        Assert.Equal(new[] { "AssetBundleManifest" }, load.Dependencies);
     }
 }

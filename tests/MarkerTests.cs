@@ -224,6 +224,12 @@ public class MarkerTests : AppTest
         Assert.False(UltimateJoystick.GetJoystick("angle").gameObject.activeSelf);
         Assert.Contains("Run Enable", Host.Logs);
         Assert.True(UiMessagesScript.message.gameObject.activeSelf);
+
+        // While the animals play, another marker's game that is not an animal is not placed.
+        Host.Scene(() => Bundle("cover1"));
+        Track("cover1", Status.EXTENDED_TRACKED);
+        Assert.Equal(0, Marker("cover1").transform.childCount);
+        Assert.False(main.loader.activeSelf);
     }
 
     [Theory]
@@ -402,12 +408,13 @@ public class MarkerTests : AppTest
         Assert.Equal(2, sound.plays);
     }
 
-    private PlayTheVideo Video()
+    private PlayTheVideo Video(bool volumeStart = false)
     {
         Host.Scene(() =>
         {
             GameObject cover = Bundle("cover1", typeof(MeshRenderer), typeof(AudioSource), typeof(VideoPlayer), typeof(PlayTheVideo));
             cover.GetComponent<AudioSource>().clip = Clip("song", 1);
+            cover.GetComponent<PlayTheVideo>().isVolumeStart = volumeStart;
         });
         OpenCamera();
         Track("cover1", Status.EXTENDED_TRACKED);
@@ -430,10 +437,13 @@ public class MarkerTests : AppTest
     [Fact]
     public void VideoOverlayWithoutItsFileHidesAndRaisesTheInternetPopup()
     {
-        PlayTheVideo video = Video();
+        PlayTheVideo video = Video(true);
 
         Assert.False(video.GetComponent<MeshRenderer>().enabled);
         Assert.True(main.popupMessage.activeSelf && main.popups.panelMessage[0].activeSelf);
+        // The sound that started with the video stays stopped.
+        Host.RunSeconds(2.5f);
+        Assert.False(video.GetComponent<AudioSource>().isPlaying);
     }
 
     [Fact]

@@ -129,7 +129,7 @@ public class AnimalsManager : MonoBehaviour
 
     public void GetFailureState()
     {
-        if (playerAll.Length < 1)
+        if (playerAll == null || playerAll.Length < 1)
         {
             return;
         }

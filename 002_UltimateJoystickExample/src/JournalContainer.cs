@@ -672,6 +672,7 @@ public class JournalContainer : MonoBehaviour {
                     }
                     
                     Debug.Log(www.error);
+                    www.Dispose();
                 }
                 else
                 {
@@ -697,6 +698,7 @@ public class JournalContainer : MonoBehaviour {
                     {
                         ErrorWWWLoad();
                         Debug.Log("Not save file " + bundleSerialized[i].alias);
+                        www.Dispose();
 
                         continue;
                     }
@@ -798,6 +800,7 @@ public class JournalContainer : MonoBehaviour {
             ErrorWWWLoad();
 
             Debug.Log(www.error);
+            www.Dispose();
 
             yield break;
         }
@@ -830,6 +833,7 @@ public class JournalContainer : MonoBehaviour {
         else
         {
             ErrorWWWLoad();
+            www.Dispose();
 
             yield break;
         }
@@ -874,6 +878,7 @@ public class JournalContainer : MonoBehaviour {
 
                 donwloadButton.interactable = true;
                 renewalButton.interactable = true;
+                popupShowButton.interactable = true;
             }
         }
         else

@@ -33,13 +33,19 @@ public class LoadScript : MonoBehaviour
         while (!Caching.ready)
             yield return null;
 
-        WWW www1 = new WWW(AppManager.base_url + platform + "android");
+        WWW www1 = new WWW(AppManager.base_url + platform + platform.TrimEnd('/'));
         yield return www1;
+        if (www1.assetBundle == null)
+        {
+            www1.Dispose();
+            yield break;
+        }
         AssetBundleManifest[] man = www1.assetBundle.LoadAllAssets<AssetBundleManifest>();
         for (int i = 0; i < man.Length; i++) {
             Debug.Log(man[i].GetAssetBundleHash("1_kv").ToString());
             Dependencies.Add(man[i].name);
         }
         www1.assetBundle.Unload(false);
+        www1.Dispose();
     }
 }

@@ -113,6 +113,7 @@ public class LoaderXmlTest : MonoBehaviour
         if (XmlManager<XmlSetSerialized>.Instance.IsError)
         {
             yield return StartCoroutine(ErrorWWWLoad());
+            yield break;
         }
 
         JournalContainer[] goJournal = JournalCont.GetComponentsInChildren<JournalContainer>();

@@ -89,7 +89,7 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
                 yield break;
             }
 
-            if (!ArLib.MarkerManager.Instance.TheLockMarker)
+            if (!ArLib.MarkerManager.Instance.TheLockMarker || assetBundle == null)
             {
                 CrashDonwload();
                 yield break;
@@ -380,7 +380,7 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
             {
                 buttSec.gameObject.SetActive(true);
 
-                if (eventsHelper.buttonDown.GetPersistentEventCount() > 0 || eventsHelper.buttonUp.GetPersistentEventCount() > 0)
+                if (eventsHelper.secondButtonDown.GetPersistentEventCount() > 0 || eventsHelper.secondButtonUp.GetPersistentEventCount() > 0)
                 {
                     eventsHelper.secondButtonDown.AddListener(() =>
                     {
@@ -442,7 +442,7 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
             {
                 buttThird.gameObject.SetActive(true);
 
-                if (eventsHelper.buttonDown.GetPersistentEventCount() > 0 || eventsHelper.buttonUp.GetPersistentEventCount() > 0)
+                if (eventsHelper.thirdButtonDown.GetPersistentEventCount() > 0 || eventsHelper.thirdButtonUp.GetPersistentEventCount() > 0)
                 {
                     eventsHelper.thirdButtonDown.AddListener(() =>
                     {
@@ -504,7 +504,7 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
             {
                 buttFourth.gameObject.SetActive(true);
 
-                if (eventsHelper.buttonDown.GetPersistentEventCount() > 0 || eventsHelper.buttonUp.GetPersistentEventCount() > 0)
+                if (eventsHelper.fourthButtonDown.GetPersistentEventCount() > 0 || eventsHelper.fourthButtonUp.GetPersistentEventCount() > 0)
                 {
                     eventsHelper.fourthButtonDown.AddListener(() =>
                     {

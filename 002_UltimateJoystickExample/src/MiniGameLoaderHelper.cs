@@ -112,7 +112,7 @@ public class MiniGameLoaderHelper : MiniGameLoader
                     yield return bundleLoadRequest;
                     MarkerManager.Instance.AssetBundleGO = bundleLoadRequest.assetBundle;
                 }
-                if (!MarkerManager.Instance.TheLockMarker)
+                if (!MarkerManager.Instance.TheLockMarker || MarkerManager.Instance.AssetBundleGO == null)
                 {
 
                     CrashDonwload();
@@ -151,6 +151,7 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 go = goRequest.asset as GameObject;
                 if (go != null && go.tag != "Player")
                 {
+                    AppManager.LoaderImage.SetActive(false);
                     LoadingInProcess = false;
                     assetBundle.Unload(true);
                     yield break;
@@ -419,7 +420,7 @@ public class MiniGameLoaderHelper : MiniGameLoader
                     {
                         if (GameManager.Instance.ga)GameManager.Instance.ga.LogEvent("MiniGame", gameObject.name, "ButtonThird up", 1);
                     });
-                } else
+                } else if (moveAndShootUI == null)
                 {
                     AnimalsManager.Instance.ButtThird.onClick.AddListener(() =>
                     {
@@ -462,7 +463,7 @@ public class MiniGameLoaderHelper : MiniGameLoader
                     {
                         if (GameManager.Instance.ga)GameManager.Instance.ga.LogEvent("MiniGame", gameObject.name, "ButtonFourth up", 1);
                     });
-                } else
+                } else if (moveAndShootUI == null)
                 {
                     AnimalsManager.Instance.ButtFourth.onClick.AddListener(() =>
                     {

@@ -4,7 +4,7 @@ public class MoveModelScript : MonoBehaviour {
 
 	public float maxSpeed = 1f; //maximum speed
 	public float acseleration = 0.1f; //speed acseleration
-	public float tormozAcseleration = 0.01f; //braking acseleration
+	public float tormozAcseleration = -0.01f; //braking acseleration
 	public float currSpeed; //current speed
 	private float distToStop; //distanse to stop
 	public Vector3 startPos; //startposition
@@ -12,8 +12,8 @@ public class MoveModelScript : MonoBehaviour {
 	public bool loop = true;
 
 	private bool rotationPlay;
-	private static float t = 1.1f;
-	private static float r = 1.1f;
+	private float t = 1.1f;
+	private float r = 1.1f;
 	private float angle_new;
 	private float angle_old;
 

@@ -61,6 +61,7 @@ public class PlayTheVideo : MonoBehaviour
 
         GetComponentInChildren<MeshRenderer>().enabled = false;
         audioSource.Stop();
+        isVolumeStart = false;
         PopupManager.Instance.OnClick(TypeMessage.Internet);
         Debug.Log("Internet or " + message);
     }

@@ -8,10 +8,11 @@ public class RotateAroundScript : MonoBehaviour {
 	public float t;
 	public Vector3 axis;
 	public bool RotationInProcess;
+	private Vector3 startPosition;
 
 	// Use this for initialization
 	void Start () {
-		
+		startPosition = transform.localPosition;
 	}
 	
 	// Update is called once per frame
@@ -21,6 +22,7 @@ public class RotateAroundScript : MonoBehaviour {
 			Quaternion q = transform.localRotation;
 			q.eulerAngles = Vector3.zero;
 			transform.localRotation = q;
+			transform.localPosition = startPosition;
 
 			if (1f - t > Time.deltaTime)
 				t += Time.deltaTime;

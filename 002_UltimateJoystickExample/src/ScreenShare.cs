@@ -62,6 +62,8 @@ public class ScreenShare : MonoBehaviour {
 
 	private IEnumerator GetScreen (){
 		yield return new WaitForEndOfFrame();
+		if (photo != null)
+			Destroy(photo);
 		photo = new Texture2D(Screen.width, Screen.height );
 		photo.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		photo.Apply();
@@ -93,7 +95,7 @@ public class ScreenShare : MonoBehaviour {
 		AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + filename);
 		sharingIntent.Call<AndroidJavaObject>("putExtra", sharingIntentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
 
-		sharingIntent.Call<AndroidJavaObject>("setType", "image/png");
+		sharingIntent.Call<AndroidJavaObject>("setType", "image/jpeg");
 
 		sharingIntent.Call<AndroidJavaObject>("putExtra", sharingIntentClass.GetStatic<string>("EXTRA_TEXT"), shareText);
 

@@ -20,7 +20,7 @@ public static class UiMessagesScript
         if (buttonImg != null)
         {
             buttonImg.gameObject.SetActive(true);
-
+            buttonImg.texture = _button;
         }
         if (buttonOk != null)
         {

@@ -26,7 +26,7 @@ namespace UnityEngine
         public static string dataPath { get; internal set; }
         public static string version { get; internal set; } = "1.0";
         public static string identifier { get; internal set; } = "com.example.app";
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static RuntimePlatform platform { get; internal set; }
 
         internal static readonly List<string> openedUrls = new List<string>();
         internal static bool quitRequested;
