@@ -1,8 +1,9 @@
 /*
  * The host's part, which Unity's player and Vuforia's camera play in the real app: reset the
  * engine, build a scene (Awake and OnEnable once it is read in), make prefabs, run frames, set the
- * data folder, version, platform, screen and input, start or pause the camera, report a target's status and
- * register the content of bundle files. Tests share this static state: run them one at a time.
+ * data folder, version, platform, screen and input, start or pause the camera, report a target's
+ * status and register the content of bundle files. Tests share this static state: run them one at
+ * a time.
  */
 using System;
 using System.Collections.Generic;
