@@ -93,11 +93,11 @@ namespace ArLib
 
                         if (AugmentationObject != null)
                         {
-                            var augmentation = (GameObject)GameObject.Instantiate(AugmentationObject);
+                            var augmentation = GameObject.Instantiate(AugmentationObject);
                             augmentation.transform.parent = trackable.gameObject.transform;
-                            augmentation.transform.localPosition = new Vector3(0f, 0f, 0f); ;
+                            augmentation.transform.localPosition = new Vector3(0f, 0f, 0f);
                             augmentation.transform.localRotation = Quaternion.identity;
-                            augmentation.transform.localScale = new Vector3(0.005f, 0.005f, 0.005f); ;
+                            augmentation.transform.localScale = new Vector3(0.005f, 0.005f, 0.005f);
                             augmentation.gameObject.SetActive(true);
                         }
                         else

@@ -30,14 +30,14 @@ public class HelpScreenScript : MonoBehaviour
     IEnumerator ResetPositionBackgroundPlane()
     {
         yield return new WaitForSeconds(1.0f);
-        if (!(bool) (BackgroundPlane))
+        if (!BackgroundPlane)
             BackgroundPlane = GameObject.Find("BackgroundPlane");
         MarkerManager.Instance.BackgroundFixSizeY = BackgroundPlane.transform.position.y;
     }
 
     public void SetHelp()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Start help");
         instruktion.SetActive(false);
         start.SetActive(false);
@@ -46,7 +46,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void SetStart()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Start");
         start.SetActive(true);
         help.SetActive(false);
@@ -57,7 +57,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void SetInstruktion()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Instruktion");
         instruktion.SetActive(true);
         help.SetActive(false);
@@ -65,7 +65,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void SetKladovaya()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Kladovaya");
         cGroup.alpha = 1f;
         cGroup.interactable = true;
@@ -98,7 +98,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void SetPodpiska()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Podpiska");
         start.SetActive(false);
         podpiska.SetActive(true);
@@ -106,7 +106,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void SetPodarki()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Podarki");
         start.SetActive(false);
         podarki.SetActive(true);
@@ -131,7 +131,7 @@ public class HelpScreenScript : MonoBehaviour
                
                 var gameloader = markers[j].transform.GetComponentInChildren<MiniGameLoader3DMSHelper>();
                 markers[j].OnTrackableStateChanged(TrackableBehaviour.Status.UNDEFINED, TrackableBehaviour.Status.NO_POSE);
-                if ((bool) (gameloader))
+                if (gameloader)
                 {
                     gameloader.DeleteStabilization();
                     AppManager.BorderImage.SetActive(false);
@@ -152,7 +152,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void CloseScreen()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("Camera");
         startGroup.alpha = 0f;
         startGroup.interactable = false;
@@ -178,7 +178,7 @@ public class HelpScreenScript : MonoBehaviour
 
     public void GoClearApp()
     {
-        if ((bool) (GameManager.Instance.ga))
+        if (GameManager.Instance.ga)
             GameManager.Instance.ga.LogScreen("ClearApp");
         JournalManager.Instance.PopupMessageClear();
     }

@@ -45,14 +45,14 @@ public class LoaderXmlTest : MonoBehaviour
     {
         if (pass.text == "dev")
         {
-            if ((bool) (GameManager.Instance.ga))
+            if (GameManager.Instance.ga)
                 GameManager.Instance.ga.LogScreen("TruePasswordDev");
             input.SetActive(false);
             StartCoroutine(XmlLoad("dev"));
         }
         else if (pass.text == "test")
         {
-            if ((bool) (GameManager.Instance.ga))
+            if (GameManager.Instance.ga)
                 GameManager.Instance.ga.LogScreen("TruePasswordTest");
             input.SetActive(false);
             StartCoroutine(XmlLoad("test"));

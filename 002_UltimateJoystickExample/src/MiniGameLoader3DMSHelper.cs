@@ -194,7 +194,7 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
 
         if (ArLib.MarkerManager.Instance.StabilizationGO == null)
         {
-            model = (GameObject)Instantiate(minigame);
+            model = Instantiate(minigame);
             ArLib.MarkerManager.Instance.StabilizationGO = model;
             angleXmodel = model.transform.GetChild(0).transform.localEulerAngles.x;
 

@@ -17,21 +17,21 @@ public class RC_Change_Color : MonoBehaviour
         {
             // The material property gives this renderer its own copy, so a material shared with
             // other objects stays unchanged.
-            GetComponent<MeshRenderer>().material.color = (Color32)new Color32(255, 150, 150, 255);
+            GetComponent<MeshRenderer>().material.color = new Color32(255, 150, 150, 255);
         }
 	}
 	public void ColorGreen()
 	{
         if (GetComponent<MeshRenderer>())
         {
-            GetComponent<MeshRenderer>().material.color = (Color32)new Color32(150, 255, 150, 255);
+            GetComponent<MeshRenderer>().material.color = new Color32(150, 255, 150, 255);
         }
 	}
     public void ColorBlue()
     {
         if (GetComponent<MeshRenderer>())
         {
-            GetComponent<MeshRenderer>().material.color = (Color32)new Color32(150, 150, 255, 255);
+            GetComponent<MeshRenderer>().material.color = new Color32(150, 150, 255, 255);
         }
     }
 }

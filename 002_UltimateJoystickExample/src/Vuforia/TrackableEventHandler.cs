@@ -56,7 +56,7 @@ namespace Vuforia
 
         private void OnTrackingFound()
         {
-            if ((bool) (PopupManager.Instance.popupDowloadMessage.activeSelf))
+            if (PopupManager.Instance.popupDowloadMessage.activeSelf)
                 return;
 
             if (GetComponent<MiniGameLoaderHelper>())
@@ -140,7 +140,7 @@ namespace Vuforia
                 }
             }
 
-            if (!(AppManager.appStarted))
+            if (!AppManager.appStarted)
                 return;
 
             if (AppManager.BorderImage)
