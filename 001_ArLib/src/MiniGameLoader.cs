@@ -26,8 +26,7 @@ namespace ArLib
         #region MONOBEHAVIOR_METHODS
         protected virtual void Start()
         {
-            var name = gameObject.name;
-            gameObject.name = name.ToLower();
+            gameObject.name = gameObject.name.ToLower();
         }
         #endregion // MONOBEHAVIOR_METHODS
 

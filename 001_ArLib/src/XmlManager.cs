@@ -504,15 +504,13 @@ namespace ArLib
         {
             try
             {
-                var temporary = default(T);
                 _document = new XmlDocument();
                 _document.XmlResolver = null;
                 var data = File.ReadAllText(path);
                 _document.LoadXml(data);
                 XmlSerializer serializer = new XmlSerializer(typeof(T)); //gets type of object
                 XmlReader reader = new XmlNodeReader(_document.ChildNodes[1]);
-                temporary = (T)serializer.Deserialize(reader);
-                return temporary;
+                return (T)serializer.Deserialize(reader);
             }
             catch (Exception e)
             {

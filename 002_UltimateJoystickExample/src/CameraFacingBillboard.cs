@@ -23,8 +23,5 @@ public class CameraFacingBillboard : MonoBehaviour
         // After the view direction is matched, the object is tilted a quarter turn about the
         // camera's right axis.
         transform.Rotate (m_Camera.transform.right, -90f, Space.World);
-        Vector3 euler = rot.eulerAngles;
-
-        rot.eulerAngles = euler;
     }
 }

@@ -484,10 +484,8 @@ public class JournalContainer : MonoBehaviour {
         donwloadButton.interactable = false;
         renewalButton.interactable = false;
 
-        float currentSize = 0;
-
         // DeleteBundle returns a size, which becomes the size label.
-        currentSize = JournalManager.Instance.DeleteBundle(BundleSerialized);
+        float currentSize = JournalManager.Instance.DeleteBundle(BundleSerialized);
 
         if (!PopupManager.Instance.isLoadinGame || !isPopup)
         {

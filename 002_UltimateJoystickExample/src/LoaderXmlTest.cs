@@ -66,8 +66,7 @@ public class LoaderXmlTest : MonoBehaviour
     IEnumerator XmlLoad(string name)
     {
         string wwwUrl = String.Empty;
-        string nameXml = String.Empty;
-        nameXml = "valrito_testandroid.xml";
+        string nameXml = "valrito_testandroid.xml";
 
         if (name == "dev")
         {
