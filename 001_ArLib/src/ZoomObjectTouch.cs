@@ -30,14 +30,14 @@ namespace ArLib
             {
                 var touch1 = Input.GetTouch(0);
                 var touch2 = Input.GetTouch(1);
-                var tpd = touch1.position - touch1.deltaPosition;
-                var tdp = touch2.position - touch2.deltaPosition;
+                var touch1PrevPos = touch1.position - touch1.deltaPosition;
+                var touch2PrevPos = touch2.position - touch2.deltaPosition;
 
-                var dpm = (tpd - tdp).magnitude;
-                var dm = (touch1.position - touch2.position).magnitude;
-                var dmd = dpm - dm;
+                var prevTouchDeltaMag = (touch1PrevPos - touch2PrevPos).magnitude;
+                var touchDeltaMag = (touch1.position - touch2.position).magnitude;
+                var deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
 
-                transform.localPosition += new Vector3(0, 0, dmd * ZoomSpeed);
+                transform.localPosition += new Vector3(0, 0, deltaMagnitudeDiff * ZoomSpeed);
                 transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, Mathf.Clamp(transform.localPosition.z, 500f, 5500f));
             }
         }

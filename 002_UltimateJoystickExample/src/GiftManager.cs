@@ -36,13 +36,13 @@ public class GiftManager : MonoBehaviour
         int i = 0;
         isSave = false;
 
-        foreach (GiftSerialized progress in XmlManager<XmlSetSerialized>.Instance.xmlSet.Gift)
+        foreach (GiftSerialized gift in XmlManager<XmlSetSerialized>.Instance.xmlSet.Gift)
         {
             GameObject loadedTemplate = Instantiate(giftContainer, Vector3.zero, Quaternion.identity);
-            GiftContainer subjectButton = loadedTemplate.GetComponent<GiftContainer>();
-            subjectButton.GiftSerialized = progress;
+            GiftContainer container = loadedTemplate.GetComponent<GiftContainer>();
+            container.GiftSerialized = gift;
             loadedTemplate.transform.SetParent(giftList.transform, false);
-            CheckVerisonAndMakeGift(i, progress);
+            CheckVerisonAndMakeGift(i, gift);
             i++;
         }
 
@@ -138,9 +138,9 @@ public class GiftManager : MonoBehaviour
 
     public void LoadData()
     {
-        string[] progresses = saveData.Split(new char[] { '|' });
+        string[] savedParts = saveData.Split(new char[] { '|' });
 
-        gVersion = progresses[0].Split(new char[] { '%' });
-        gMake = progresses[1].Split(new char[] { '%' });
+        gVersion = savedParts[0].Split(new char[] { '%' });
+        gMake = savedParts[1].Split(new char[] { '%' });
     }
 }

@@ -79,12 +79,12 @@ public class JournalManager : MonoBehaviour {
             GameObject goJournal = Instantiate(journalContainer, Vector3.zero, Quaternion.identity);
 
             // Stuff for UI
-            JournalContainer journalOfJournal = goJournal.GetComponent<JournalContainer>();
-            journalOfJournal.texts[0].text = journal.name;
-            journalOfJournal.JournalSerialized = journal;
+            JournalContainer container = goJournal.GetComponent<JournalContainer>();
+            container.texts[0].text = journal.name;
+            container.JournalSerialized = journal;
                                                
             
-            saveListVersion += CheckNewChangedJournal(k, journal, journalOfJournal);
+            saveListVersion += CheckNewChangedJournal(k, journal, container);
 
             foreach (var item in journal.Bundle)
             {
@@ -96,26 +96,26 @@ public class JournalManager : MonoBehaviour {
                         RepeatingBundle(item);
                     }
                     // Add bundle to list of journal
-                    journalOfJournal.BundleSerialized.Add(item);
+                    container.BundleSerialized.Add(item);
                     // get Size Journal
                     journalSize += item.size;
                 }
             }
 
-            journalOfJournal.texts[2].text = journalSize.ToString("0") + "mb";
+            container.texts[2].text = journalSize.ToString("0") + "mb";
             journalSize = 0;
 
             // Parent to list under journal
             goJournal.transform.SetParent(journalList.transform, false);
 
-            journalOfJournal.UpdateContainer();
+            container.UpdateContainer();
 
             // Load bundle from save
-            journalOfJournal.SavedData = PlayerPrefs.GetString(journal.name);
+            container.SavedData = PlayerPrefs.GetString(journal.name);
 
-            journalOfJournal.RenewalUpdate(false);
+            container.RenewalUpdate(false);
 
-            jCUpdate.Add(journalOfJournal);
+            jCUpdate.Add(container);
             k++;
         }
 

@@ -255,11 +255,11 @@ public class MiniGameLoader3DMSHelper : ArLib.MiniGameLoader
             {
                 Material m = r.material;
                 string shaderName = m.shader.name;
-                Shader manager = Shader.Find(shaderName);
+                Shader shader = Shader.Find(shaderName);
 
-                if (manager != null)
+                if (shader != null)
                 {
-                    m.shader = manager;
+                    m.shader = shader;
                     Debug.Log("Shader name:" + shaderName + " gameobject:" + r.gameObject.name);
                 }
                 else

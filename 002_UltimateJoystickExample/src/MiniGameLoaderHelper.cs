@@ -337,19 +337,19 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 }
 
 
-                var ButjT = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
-                ButjT.UiGameButtonDown = gameEventsHelper.buttonDown;
-                ButjT.UiGameButtonUp = gameEventsHelper.buttonUp;
+                var buttScript = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
+                buttScript.UiGameButtonDown = gameEventsHelper.buttonDown;
+                buttScript.UiGameButtonUp = gameEventsHelper.buttonUp;
 
                 if (gameEventsHelper.buttonOnImg)
                 {
-                    ButjT.on = gameEventsHelper.buttonOnImg;
+                    buttScript.on = gameEventsHelper.buttonOnImg;
                 }
                 if (gameEventsHelper.buttonOffImg)
                 {
-                    ButjT.off = gameEventsHelper.buttonOffImg;
+                    buttScript.off = gameEventsHelper.buttonOffImg;
                 }
-                AnimalsManager.Instance.Butt.GetComponent<Image>().sprite = ButjT.off;
+                AnimalsManager.Instance.Butt.GetComponent<Image>().sprite = buttScript.off;
             }
             else
             {
@@ -382,19 +382,19 @@ public class MiniGameLoaderHelper : MiniGameLoader
                     });
                 }
 
-                var ButjT = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
-                ButjT.UiGameButtonDown = gameEventsHelper.secondButtonDown;
-                ButjT.UiGameButtonUp = gameEventsHelper.secondButtonUp;
+                var buttScript = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
+                buttScript.UiGameButtonDown = gameEventsHelper.secondButtonDown;
+                buttScript.UiGameButtonUp = gameEventsHelper.secondButtonUp;
 
                 if (gameEventsHelper.secondButtonOnImg)
                 {
-                    ButjT.on = gameEventsHelper.secondButtonOnImg;
+                    buttScript.on = gameEventsHelper.secondButtonOnImg;
                 }
                 if (gameEventsHelper.secondButtonOffImg)
                 {
-                    ButjT.off = gameEventsHelper.secondButtonOffImg;
+                    buttScript.off = gameEventsHelper.secondButtonOffImg;
                 }
-                AnimalsManager.Instance.ButtSec.GetComponent<Image>().sprite = ButjT.off;
+                AnimalsManager.Instance.ButtSec.GetComponent<Image>().sprite = buttScript.off;
             }
             else
             {
@@ -427,18 +427,18 @@ public class MiniGameLoaderHelper : MiniGameLoader
                         if (GameManager.Instance.ga)GameManager.Instance.ga.LogEvent("MiniGame", gameObject.name, "ButtonThird click", 1);
                     });
                 }
-                var ButjT = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
-                ButjT.UiGameButtonDown = gameEventsHelper.thirdButtonDown;
-                ButjT.UiGameButtonUp = gameEventsHelper.thirdButtonUp;
+                var buttScript = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
+                buttScript.UiGameButtonDown = gameEventsHelper.thirdButtonDown;
+                buttScript.UiGameButtonUp = gameEventsHelper.thirdButtonUp;
                 if (gameEventsHelper.thirdButtonOnImg)
                 {
-                    ButjT.on = gameEventsHelper.thirdButtonOnImg;
+                    buttScript.on = gameEventsHelper.thirdButtonOnImg;
                 }
                 if (gameEventsHelper.thirdButtonOffImg)
                 {
-                    ButjT.off = gameEventsHelper.thirdButtonOffImg;
+                    buttScript.off = gameEventsHelper.thirdButtonOffImg;
                 }
-                AnimalsManager.Instance.ButtThird.GetComponent<Image>().sprite = ButjT.off;
+                AnimalsManager.Instance.ButtThird.GetComponent<Image>().sprite = buttScript.off;
             }
             else
             {
@@ -470,18 +470,18 @@ public class MiniGameLoaderHelper : MiniGameLoader
                         if (GameManager.Instance.ga)GameManager.Instance.ga.LogEvent("MiniGame", gameObject.name, "ButtonFourth click", 1);
                     });
                 }
-                var ButjT = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
-                ButjT.UiGameButtonDown = gameEventsHelper.fourthButtonDown;
-                ButjT.UiGameButtonUp = gameEventsHelper.fourthButtonUp;
+                var buttScript = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
+                buttScript.UiGameButtonDown = gameEventsHelper.fourthButtonDown;
+                buttScript.UiGameButtonUp = gameEventsHelper.fourthButtonUp;
                 if (gameEventsHelper.fourthButtonOnImg)
                 {
-                    ButjT.on = gameEventsHelper.fourthButtonOnImg;
+                    buttScript.on = gameEventsHelper.fourthButtonOnImg;
                 }
                 if (gameEventsHelper.fourthButtonOffImg)
                 {
-                    ButjT.off = gameEventsHelper.fourthButtonOffImg;
+                    buttScript.off = gameEventsHelper.fourthButtonOffImg;
                 }
-                AnimalsManager.Instance.ButtFourth.GetComponent<Image>().sprite = ButjT.off;
+                AnimalsManager.Instance.ButtFourth.GetComponent<Image>().sprite = buttScript.off;
             }
             else
             {
@@ -497,8 +497,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joystic.gameObject.SetActive(false);
                 if (isHaveButtomMaster)
                 {
-                    var ButjT = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Right;
+                    var buttScript = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Right;
                 }
 
             }
@@ -507,8 +507,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joystic.gameObject.SetActive(true);
                 if (isHaveButtomMaster)
                 {
-                    var ButjT = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Left;
+                    var buttScript = AnimalsManager.Instance.Butt.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Left;
                 }
 
             }
@@ -519,8 +519,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticSecond.gameObject.SetActive(false);
                 if (isHaveSecondButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Right;
+                    var buttScript = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Right;
                 }
 
             }
@@ -529,8 +529,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticSecond.gameObject.SetActive(true);
                 if (isHaveSecondButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Left;
+                    var buttScript = AnimalsManager.Instance.ButtSec.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Left;
                 }
 
             }
@@ -541,8 +541,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticThird.gameObject.SetActive(false);
                 if (isHaveThirdButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Right;
+                    var buttScript = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Right;
                 }
 
             }
@@ -551,8 +551,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticThird.gameObject.SetActive(true);
                 if (isHaveThirdButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Left;
+                    var buttScript = AnimalsManager.Instance.ButtThird.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Left;
                 }
 
             }
@@ -563,8 +563,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticFourth.gameObject.SetActive(false);
                 if (isHaveFourthButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Right;
+                    var buttScript = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Right;
                 }
 
             }
@@ -573,8 +573,8 @@ public class MiniGameLoaderHelper : MiniGameLoader
                 gameEventsHelper.joysticFourth.gameObject.SetActive(true);
                 if (isHaveFourthButton)
                 {
-                    var ButjT = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
-                    ButjT.position = ButtonPositionScript.ButtonPositionEnum.Left;
+                    var buttScript = AnimalsManager.Instance.ButtFourth.GetComponent<ButtonPositionScript>();
+                    buttScript.position = ButtonPositionScript.ButtonPositionEnum.Left;
                 }
 
             }

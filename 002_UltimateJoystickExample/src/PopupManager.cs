@@ -120,9 +120,9 @@ public class PopupManager : MonoBehaviour
 
     public void OnUnloadMarker()
     {
-        var journalCForY = journalCanvas.GetComponentsInChildren<JournalContainer>();
+        var journalContainers = journalCanvas.GetComponentsInChildren<JournalContainer>();
 
-        foreach (var item in journalCForY)
+        foreach (var item in journalContainers)
         {
 
             if(item.progressBar.rectTransform.localScale.x == 0f || item.progressBar.rectTransform.localScale.x == 1f)
@@ -149,9 +149,9 @@ public class PopupManager : MonoBehaviour
         CGroup.interactable = true;
         CGroup.blocksRaycasts = true;
 
-        var journalCForY = journalCanvas.GetComponentsInChildren<JournalContainer>();
+        var journalContainers = journalCanvas.GetComponentsInChildren<JournalContainer>();
 
-        foreach (var item in journalCForY)
+        foreach (var item in journalContainers)
         {
             if (item.progressBar.rectTransform.localScale.x == 0f || item.progressBar.rectTransform.localScale.x == 1f)
                 item.OnEnableCanvas();

@@ -10,26 +10,26 @@ namespace ArLib.ARSetup
     private void Start ()
     {
       #region override
-      Vector2 getRenderTextureSize = Vector2.zero;
-      float getHeightScale = ( float )Screen.height / ( float )Screen.width;
+      Vector2 renderTextureSize = Vector2.zero;
+      float heightScale = ( float )Screen.height / ( float )Screen.width;
       if ( Screen.width > 2048 )
       {
-        getRenderTextureSize.x = 2048;
-        getRenderTextureSize.y = 2048 * getHeightScale;
+        renderTextureSize.x = 2048;
+        renderTextureSize.y = 2048 * heightScale;
       }
       else if ( Screen.width > 1024 )
       {
-        getRenderTextureSize.x = 1024;
-        getRenderTextureSize.y = 1024 * getHeightScale;
+        renderTextureSize.x = 1024;
+        renderTextureSize.y = 1024 * heightScale;
       }
       else
       {
-        getRenderTextureSize.x = 512;
-        getRenderTextureSize.y = 512 * getHeightScale;
+        renderTextureSize.x = 512;
+        renderTextureSize.y = 512 * heightScale;
       }
-      Debug.Log( getRenderTextureSize );
+      Debug.Log( renderTextureSize );
       #endregion
-      _texture = new RenderTexture( ( int )getRenderTextureSize.x , ( int )getRenderTextureSize.y , 0 );
+      _texture = new RenderTexture( ( int )renderTextureSize.x , ( int )renderTextureSize.y , 0 );
       _texture.filterMode = FilterMode.Point;
       gameObject.GetComponent<Camera>().targetTexture = cameraAr.targetTexture;
       gameObject.GetComponent<Camera>().targetTexture = _texture;
