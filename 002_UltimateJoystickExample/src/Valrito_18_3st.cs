@@ -76,56 +76,56 @@ public class valrito_18_3st : MonoBehaviour
 
     public void OnWalkClick()
     {
-        if (statTimetValue == 5 || statTimetValue == 2)
+        if (statTimetValue == (int)StatTime.Sleep || statTimetValue == (int)StatTime.SleepDining)
         {
             OnSuccess();
             return;
         }
 
         animator.SetTrigger("Walk");
-        statValue = 6;
+        statValue = (int)Stat.Walk;
 
         PlayClip(AnimalsManager.Instance.audioClips[7]);
-        AnimalsStat[6]++;
-        StartCoroutine(ChangesState(statValue, AnimalsStat[6]));
+        AnimalsStat[(int)Stat.Walk]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Walk]));
     }
 
     public void OnRunClick()
     {
-        if (statTimetValue == 5 || statTimetValue == 2)
+        if (statTimetValue == (int)StatTime.Sleep || statTimetValue == (int)StatTime.SleepDining)
         {
             OnSuccess();
             return;
         }
 
         animator.SetTrigger("Run");
-        statValue = 4;
+        statValue = (int)Stat.Run;
 
         PlayClip(AnimalsManager.Instance.audioClips[8]);
-        AnimalsStat[4]++;
-        StartCoroutine(ChangesState(statValue, AnimalsStat[4]));
+        AnimalsStat[(int)Stat.Run]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Run]));
     }
 
     public void OnSomersaultClick()
     {
-        if (statTimetValue == 5 || statTimetValue == 2)
+        if (statTimetValue == (int)StatTime.Sleep || statTimetValue == (int)StatTime.SleepDining)
         {
             OnSuccess();
             return;
         }
 
         animator.SetTrigger("Somersault");
-        statValue = 7;
+        statValue = (int)Stat.Somersault;
 
         PlayClip(AnimalsManager.Instance.audioClips[9]);
         AnimalsManager.Instance.AudioState.loop = false;
-        AnimalsStat[7]++;
-        StartCoroutine(ChangesState(statValue, AnimalsStat[7]));
+        AnimalsStat[(int)Stat.Somersault]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Somersault]));
     }
 
     public void OnJumpClick()
     {
-        if (statTimetValue == 5 || statTimetValue == 2)
+        if (statTimetValue == (int)StatTime.Sleep || statTimetValue == (int)StatTime.SleepDining)
         {
             OnSuccess();
             return;
@@ -136,42 +136,42 @@ public class valrito_18_3st : MonoBehaviour
             animator.SetTrigger("Jump");
             isJump = true;
             verticalVelocity = jumpForce;
-            statValue = 5;
+            statValue = (int)Stat.Jump;
 
             PlayClip(AnimalsManager.Instance.audioClips[10]);
             AnimalsManager.Instance.AudioState.loop = false;
-            AnimalsStat[5]++;
-            StartCoroutine(ChangesState(statValue, AnimalsStat[5]));
+            AnimalsStat[(int)Stat.Jump]++;
+            StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Jump]));
         }
     }
 
     private void OnSuccess()
     {
-        statTimetValue = 6;
+        statTimetValue = (int)StatTime.Reaction;
         animator.SetTrigger("Success");
-        statValue = 8;
+        statValue = (int)Stat.Success;
 
         PlayClip(AnimalsManager.Instance.audioClips[6]);
         AnimalsManager.Instance.AudioState.loop = false;
-        AnimalsStat[8]++;
-        StartCoroutine(ChangesState(statValue, AnimalsStat[8]));
+        AnimalsStat[(int)Stat.Success]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Success]));
     }
 
     public void OnFailure()
     {
-        statTimetValue = 6;
+        statTimetValue = (int)StatTime.Reaction;
         animator.SetTrigger("Failure");
-        statValue = 9;
+        statValue = (int)Stat.Failure;
 
         PlayClip(AnimalsManager.Instance.audioClips[11]);
         AnimalsManager.Instance.AudioState.loop = false;
-        AnimalsStat[9]++;
-        StartCoroutine(ChangesState(statValue, AnimalsStat[9]));
+        AnimalsStat[(int)Stat.Failure]++;
+        StartCoroutine(ChangesState(statValue, AnimalsStat[(int)Stat.Failure]));
     }
 
     IEnumerator ChangesState(int stat, int amount)
     {
-        if (!AnimalsManager.Instance.Audio.isPlaying && stat != 9)
+        if (!AnimalsManager.Instance.Audio.isPlaying && stat != (int)Stat.Failure)
         {
             AnimalsManager.Instance.Audio.Play();
         }
@@ -235,54 +235,54 @@ public class valrito_18_3st : MonoBehaviour
 
         switch (stateValue)
         {
-            case 0:
+            case (int)StatTime.Morning:
                 animator.SetTrigger("Idle");
-                statValue = 0;
+                statValue = (int)Stat.Idle;
 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
 
                 PlayClip(AnimalsManager.Instance.audioClips[0]);
                 Debug.Log("Morning");
                 break;
-            case 1:
+            case (int)StatTime.SchoolLessons:
                 animator.SetTrigger("Talk");
-                statValue = 2;
+                statValue = (int)Stat.Talk;
 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
                 
                 PlayClip(AnimalsManager.Instance.audioClips[1]);
                 Debug.Log("SchoolLessons");
                 break;
-            case 2:
+            case (int)StatTime.SleepDining:
                 animator.SetTrigger("Sleep");
-                statValue = 3;
+                statValue = (int)Stat.Sleep;
 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
                 
                 PlayClip(AnimalsManager.Instance.audioClips[2]);
                 Debug.Log("SleepDining");
                 break;
-            case 3:
+            case (int)StatTime.Homework:
                 animator.SetTrigger("Talk");
-                statValue = 2;
+                statValue = (int)Stat.Talk;
 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_LIGHT;
 
                 PlayClip(AnimalsManager.Instance.audioClips[3]);
                 Debug.Log("Homework");
                 break;
-            case 4:
+            case (int)StatTime.Evening:
                 animator.SetTrigger("Idle2");
-                statValue = 1;
+                statValue = (int)Stat.Idle2;
                 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_NIGHT;
 
                 PlayClip(AnimalsManager.Instance.audioClips[4]);
                 Debug.Log("Evening");
                 break;
-            case 5:
+            case (int)StatTime.Sleep:
                 animator.SetTrigger("Sleep");
-                statValue = 3;
+                statValue = (int)Stat.Sleep;
 
                 MarkerManager.Instance.LightDay.intensity = INTENSITY_NIGHT;
                 
