@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Vuforia;
 using Xunit;
 
-// J24-J26: the behaviours that mini-game prefabs and the scenes hold, each on its own GameObject.
+// The behaviours that mini-game prefabs and the scenes hold, each on its own GameObject.
 public class BehaviourTests : AppTest
 {
     private static AudioSource Sound(GameObject parent, string name)

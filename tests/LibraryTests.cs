@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J27-J29: ArLib's XmlManager calls, XmlCreator and LoadScript.
+// ArLib's XmlManager calls, XmlCreator and LoadScript.
 public class LibraryTests : AppTest
 {
     private const string Files = "http://content.example/files/";
