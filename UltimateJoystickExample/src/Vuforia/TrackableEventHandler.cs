@@ -108,17 +108,6 @@ namespace Vuforia
                 }
             }
 
-            Renderer[] rendererComponents = GetComponentsInChildren<Renderer>(true);
-            Collider[] colliderComponents = GetComponentsInChildren<Collider>(true);
-
-            foreach (var component in rendererComponents)
-            {
-            }
-
-            foreach (var component in colliderComponents)
-            {
-            }
-
             if (gameLoader)
                 gameLoader.UnloadAll();
 
